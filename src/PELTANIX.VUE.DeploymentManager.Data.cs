@@ -8,7 +8,6 @@ using System.Xml.Linq;
 using Microsoft.Practices.EnterpriseLibrary.Data;
 using Microsoft.Practices.EnterpriseLibrary.Data.Configuration;
 using Microsoft.Practices.EnterpriseLibrary.Data.Sql;
-using Microsoft.Practices.ServiceLocation;
 using Newtonsoft.Json;
 using System.Data.Common;
 
