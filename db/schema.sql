@@ -144,6 +144,187 @@ BEGIN
   SET aXml = IF(ROW_COUNT() > 0, 'Project deleted.', 'Project not found.');
 END//
 
+-- Environments
+CREATE OR REPLACE PROCEDURE pDMRg_EnvironmentDetails()
+SELECT EnvironmentId, EnvironmentName, Description FROM Environment ORDER BY EnvironmentName//
+
+CREATE OR REPLACE PROCEDURE pDMRg_EnvironmentEditDetails(aXml LONGTEXT)
+SELECT EnvironmentId, EnvironmentName, Description FROM Environment
+WHERE EnvironmentId = fXmlValue(aXml, '/EnvironmentInfo/EnvironmentId')//
+
+CREATE OR REPLACE PROCEDURE pDMRs_EnvironmentDetails(aXml LONGTEXT)
+BEGIN
+  DECLARE vId INT DEFAULT IFNULL(fXmlValue(aXml, '/EnvironmentInfo/EnvironmentId'), 0);
+  DECLARE vName VARCHAR(200) DEFAULT fXmlValue(aXml, '/EnvironmentInfo/EnvironmentName');
+  DECLARE vDescription VARCHAR(1000) DEFAULT fXmlValue(aXml, '/EnvironmentInfo/Description');
+  IF vId = 0 THEN
+    INSERT INTO Environment (EnvironmentName, Description) VALUES (vName, vDescription);
+    SET vId = LAST_INSERT_ID();
+  ELSE
+    UPDATE Environment SET EnvironmentName = vName, Description = vDescription WHERE EnvironmentId = vId;
+  END IF;
+  SELECT vId AS EnvironmentId;
+END//
+
+CREATE OR REPLACE PROCEDURE pDMRd_EnvironmentDetails(INOUT aXml LONGTEXT)
+BEGIN
+  DELETE FROM Environment WHERE EnvironmentId = fXmlValue(aXml, '/EnvironmentInfo/EnvironmentId');
+  SET aXml = IF(ROW_COUNT() > 0, 'Environment deleted.', 'Environment not found.');
+END//
+
+-- Servers
+CREATE OR REPLACE PROCEDURE pDMRg_Common(pCATEGORY VARCHAR(100))
+SELECT LookupId, LookupName FROM Lookup WHERE Category = pCATEGORY ORDER BY LookupId//
+
+CREATE OR REPLACE PROCEDURE pDMRg_ServerAndReleasesDetails()
+BEGIN
+  SELECT s.ServerId, s.ServerName, s.ServerTypeId, l.LookupName AS ServerTypeName, s.EnvironmentId, e.EnvironmentName
+  FROM Server s LEFT JOIN Lookup l ON l.LookupId = s.ServerTypeId LEFT JOIN Environment e ON e.EnvironmentId = s.EnvironmentId
+  ORDER BY s.ServerName;
+  SELECT r.ReleaseId, r.ProjectId, p.ProjectName, r.VersionNumber
+  FROM ProjectRelease r LEFT JOIN Project p ON p.ProjectId = r.ProjectId ORDER BY r.ReleaseId;
+END//
+
+CREATE OR REPLACE PROCEDURE pDMRg_ServerEditDetails(aXml LONGTEXT)
+SELECT ServerId, ServerName, ServerTypeId, EnvironmentId FROM Server
+WHERE ServerId = fXmlValue(aXml, '/ServerInfo/ServerId')//
+
+CREATE OR REPLACE PROCEDURE pDMRs_ServerDetails(aXml LONGTEXT)
+BEGIN
+  DECLARE vId INT DEFAULT IFNULL(fXmlValue(aXml, '/ServerInfo/ServerId'), 0);
+  DECLARE vName VARCHAR(200) DEFAULT fXmlValue(aXml, '/ServerInfo/ServerName');
+  DECLARE vTypeId INT DEFAULT fXmlValue(aXml, '/ServerInfo/ServerTypeId');
+  DECLARE vEnvironmentId INT DEFAULT fXmlValue(aXml, '/ServerInfo/EnvironmentId');
+  IF vId = 0 THEN
+    INSERT INTO Server (ServerName, ServerTypeId, EnvironmentId) VALUES (vName, vTypeId, vEnvironmentId);
+    SET vId = LAST_INSERT_ID();
+  ELSE
+    UPDATE Server SET ServerName = vName, ServerTypeId = vTypeId, EnvironmentId = vEnvironmentId WHERE ServerId = vId;
+  END IF;
+  SELECT vId AS ServerId;
+END//
+
+CREATE OR REPLACE PROCEDURE pDMRd_ServerDetails(INOUT aXml LONGTEXT)
+BEGIN
+  DELETE FROM Server WHERE ServerId = fXmlValue(aXml, '/ServerInfo/ServerId');
+  SET aXml = IF(ROW_COUNT() > 0, 'Server deleted.', 'Server not found.');
+END//
+
+-- Releases
+CREATE OR REPLACE PROCEDURE pDMRg_ReleaseEditDetails(aXml LONGTEXT)
+SELECT ReleaseId, ProjectId, VersionNumber FROM ProjectRelease
+WHERE ReleaseId = fXmlValue(aXml, '/ReleaseInfo/ReleaseId')//
+
+-- The version of the same project's release saved before this one (before any, for a new release).
+CREATE OR REPLACE PROCEDURE pDMRg_PreviousReleaseVersion(aXml LONGTEXT)
+BEGIN
+  DECLARE vId INT DEFAULT IFNULL(fXmlValue(aXml, '/ReleaseInfo/ReleaseId'), 0);
+  SELECT VersionNumber AS PREVIOUSVERSIONNUMBER FROM ProjectRelease
+  WHERE ProjectId = fXmlValue(aXml, '/ReleaseInfo/ProjectId') AND (vId = 0 OR ReleaseId < vId)
+  ORDER BY ReleaseId DESC LIMIT 1;
+END//
+
+CREATE OR REPLACE PROCEDURE pDMRs_ReleaseDetails(aXml LONGTEXT)
+BEGIN
+  DECLARE vId INT DEFAULT IFNULL(fXmlValue(aXml, '/ReleaseInfo/ReleaseId'), 0);
+  DECLARE vProjectId INT DEFAULT fXmlValue(aXml, '/ReleaseInfo/ProjectId');
+  DECLARE vVersion VARCHAR(50) DEFAULT fXmlValue(aXml, '/ReleaseInfo/VersionNumber');
+  IF vId = 0 THEN
+    INSERT INTO ProjectRelease (ProjectId, VersionNumber) VALUES (vProjectId, vVersion);
+    SET vId = LAST_INSERT_ID();
+  ELSE
+    UPDATE ProjectRelease SET ProjectId = vProjectId, VersionNumber = vVersion WHERE ReleaseId = vId;
+  END IF;
+  SELECT vId AS ReleaseId;
+END//
+
+CREATE OR REPLACE PROCEDURE pDMRd_ReleaseDetails(INOUT aXml LONGTEXT)
+BEGIN
+  DELETE FROM ProjectRelease WHERE ReleaseId = fXmlValue(aXml, '/ReleaseInfo/ReleaseId');
+  SET aXml = IF(ROW_COUNT() > 0, 'Release deleted.', 'Release not found.');
+END//
+
+-- Server deployment settings
+CREATE OR REPLACE PROCEDURE pDMRg_ServerDeploymentSettings(pSERVERID INT, pEnvironmentID INT)
+SELECT SettingId, ServerId, EnvironmentId, SettingTypeName AS SETTINGTYPENAME, SettingName, SettingValue, RefreshLibrary
+FROM ServerSetting WHERE ServerId = pSERVERID AND EnvironmentId = pEnvironmentID ORDER BY SettingId//
+
+CREATE OR REPLACE PROCEDURE pDMRg_ServerDeploymentSettingEditDetails(aXml LONGTEXT)
+SELECT SettingId, ServerId, EnvironmentId, SettingTypeName AS SETTINGTYPENAME, SettingName, SettingValue, RefreshLibrary
+FROM ServerSetting WHERE SettingId = fXmlValue(aXml, '/ServerSettingInfo/SettingId')//
+
+CREATE OR REPLACE PROCEDURE pDMRs_DeploymentServerSettings(aXml LONGTEXT)
+BEGIN
+  DECLARE vId INT DEFAULT IFNULL(fXmlValue(aXml, '/ServerSettingInfo/SettingId'), 0);
+  DECLARE vServerId INT DEFAULT fXmlValue(aXml, '/ServerSettingInfo/ServerId');
+  DECLARE vEnvironmentId INT DEFAULT fXmlValue(aXml, '/ServerSettingInfo/EnvironmentId');
+  DECLARE vType VARCHAR(100) DEFAULT fXmlValue(aXml, '/ServerSettingInfo/SettingTypeName');
+  DECLARE vName VARCHAR(200) DEFAULT fXmlValue(aXml, '/ServerSettingInfo/SettingName');
+  DECLARE vValue VARCHAR(2000) DEFAULT fXmlValue(aXml, '/ServerSettingInfo/SettingValue');
+  DECLARE vRefresh INT DEFAULT IFNULL(fXmlValue(aXml, '/ServerSettingInfo/RefreshLibrary'), 0);
+  IF vId = 0 THEN
+    INSERT INTO ServerSetting (ServerId, EnvironmentId, SettingTypeName, SettingName, SettingValue, RefreshLibrary)
+    VALUES (vServerId, vEnvironmentId, vType, vName, vValue, vRefresh);
+    SET vId = LAST_INSERT_ID();
+  ELSE
+    UPDATE ServerSetting SET ServerId = vServerId, EnvironmentId = vEnvironmentId, SettingTypeName = vType,
+      SettingName = vName, SettingValue = vValue, RefreshLibrary = vRefresh WHERE SettingId = vId;
+  END IF;
+  SELECT vId AS SettingId;
+END//
+
+CREATE OR REPLACE PROCEDURE pDMRd_ServerDeploymentSettings(INOUT aXml LONGTEXT)
+BEGIN
+  DELETE FROM ServerSetting WHERE SettingId = fXmlValue(aXml, '/ServerSettingInfo/SettingId');
+  SET aXml = IF(ROW_COUNT() > 0, 'Setting deleted.', 'Setting not found.');
+END//
+
+-- The "App pool" settings of other servers whose name the given server lacks.
+CREATE OR REPLACE PROCEDURE pDMRg_AppPools(aXml LONGTEXT)
+BEGIN
+  DECLARE vServerId INT DEFAULT fXmlValue(aXml, '/ServerSettingInfo/ServerId');
+  SELECT SettingId, ServerId, SettingName, SettingValue FROM ServerSetting
+  WHERE SettingTypeName = 'App pool' AND ServerId <> vServerId
+    AND SettingName NOT IN (SELECT SettingName FROM ServerSetting WHERE SettingTypeName = 'App pool' AND ServerId = vServerId)
+  ORDER BY SettingId;
+END//
+
+CREATE OR REPLACE PROCEDURE pDMRg_GetServers(pEnvironmentID INT)
+SELECT ServerId, ServerName, ServerTypeId, EnvironmentId FROM Server
+WHERE NOT EnvironmentId <=> pEnvironmentID ORDER BY ServerName//
+
+-- Release applied status
+CREATE OR REPLACE PROCEDURE pDMRg_ReleaseAppliedStaus(aXml LONGTEXT)
+SELECT LogId, EnvironmentId, Status, FailureLog, LoggedOn FROM ReleaseLog
+WHERE ReleaseId = fXmlValue(aXml, '/ReleaseInfo/ReleaseId') ORDER BY LogId//
+
+-- E-mail settings
+CREATE OR REPLACE PROCEDURE pDMRg_EmailSettingDetails(aXml LONGTEXT)
+SELECT EmailSettingId, SmtpServer, FromAddress, ToAddress FROM EmailSetting
+WHERE EmailSettingId = fXmlValue(aXml, '/EmailDetailsInfo/EmailSettingId')//
+
+CREATE OR REPLACE PROCEDURE pDMRs_EmailSettingDetails(aXml LONGTEXT)
+BEGIN
+  DECLARE vId INT DEFAULT IFNULL(fXmlValue(aXml, '/EmailDetailsInfo/EmailSettingId'), 0);
+  DECLARE vSmtp VARCHAR(200) DEFAULT fXmlValue(aXml, '/EmailDetailsInfo/SmtpServer');
+  DECLARE vFrom VARCHAR(200) DEFAULT fXmlValue(aXml, '/EmailDetailsInfo/FromAddress');
+  DECLARE vTo VARCHAR(2000) DEFAULT fXmlValue(aXml, '/EmailDetailsInfo/ToAddress');
+  IF vId = 0 THEN
+    INSERT INTO EmailSetting (SmtpServer, FromAddress, ToAddress) VALUES (vSmtp, vFrom, vTo);
+    SET vId = LAST_INSERT_ID();
+  ELSE
+    UPDATE EmailSetting SET SmtpServer = vSmtp, FromAddress = vFrom, ToAddress = vTo WHERE EmailSettingId = vId;
+  END IF;
+  SELECT vId AS EmailSettingId;
+END//
+
+-- Tree view: each project with its releases, each environment with its servers.
+CREATE OR REPLACE PROCEDURE pDMRg_WebTreeBindingData()
+SELECT CONCAT('P', ProjectId) AS NodeId, NULL AS ParentId, ProjectName AS NodeText FROM Project
+UNION ALL SELECT CONCAT('R', ReleaseId), CONCAT('P', ProjectId), VersionNumber FROM ProjectRelease
+UNION ALL SELECT CONCAT('E', EnvironmentId), NULL, EnvironmentName FROM Environment
+UNION ALL SELECT CONCAT('S', ServerId), CONCAT('E', EnvironmentId), ServerName FROM Server//
+
 -- System settings and custom entities
 CREATE OR REPLACE PROCEDURE USP_AC_SAVE_CUSTOMENTITY(pAssemblyId VARCHAR(50), pCompiledCode LONGBLOB, aCSCode LONGTEXT)
 REPLACE INTO CustomEntity (AssemblyId, CompiledCode, CSCode) VALUES (pAssemblyId, pCompiledCode, aCSCode)//
