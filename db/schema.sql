@@ -325,7 +325,110 @@ UNION ALL SELECT CONCAT('R', ReleaseId), CONCAT('P', ProjectId), VersionNumber F
 UNION ALL SELECT CONCAT('E', EnvironmentId), NULL, EnvironmentName FROM Environment
 UNION ALL SELECT CONCAT('S', ServerId), CONCAT('E', EnvironmentId), ServerName FROM Server//
 
--- System settings and custom entities
+-- Deployment run: a WindowsProjectInfo names the project, the environment and the release.
+CREATE OR REPLACE PROCEDURE pDMRg_WindowsProjectDetails(aXml LONGTEXT)
+SELECT ProjectId, ProjectName, Description FROM Project
+WHERE ProjectId = fXmlValue(aXml, '/WindowsProjectInfo/ProjectId')//
+
+-- The project's support-rule settings, its support-rule prechecks, its prechecks for application files.
+CREATE OR REPLACE PROCEDURE pDMRg_WindowsSupportRules(aXml LONGTEXT)
+BEGIN
+  DECLARE vProjectId INT DEFAULT fXmlValue(aXml, '/WindowsProjectInfo/ProjectId');
+  SELECT SupportRuleSettingId, ProjectId, SettingName FROM SupportRuleSetting WHERE ProjectId = vProjectId ORDER BY SupportRuleSettingId;
+  SELECT PrecheckId, ProjectId, PrecheckName FROM Precheck WHERE ProjectId = vProjectId AND Category = 'Support rule' ORDER BY PrecheckId;
+  SELECT PrecheckId, ProjectId, PrecheckName FROM Precheck WHERE ProjectId = vProjectId AND Category = 'Application files' ORDER BY PrecheckId;
+END//
+
+CREATE OR REPLACE PROCEDURE pDMRg_WindowsProjectReleases(aXml LONGTEXT)
+SELECT ReleaseId, ProjectId, VersionNumber FROM ProjectRelease
+WHERE ProjectId = fXmlValue(aXml, '/WindowsProjectInfo/ProjectId') ORDER BY ReleaseId//
+
+CREATE OR REPLACE PROCEDURE pDMRg_WindowsDeploymentSettingDetails(aXml LONGTEXT)
+SELECT ss.SettingId, ss.ServerId, s.ServerName, ss.SettingTypeName AS SETTINGTYPENAME, ss.SettingName, ss.SettingValue, ss.RefreshLibrary
+FROM ServerSetting ss JOIN Server s ON s.ServerId = ss.ServerId
+WHERE s.EnvironmentId = fXmlValue(aXml, '/WindowsProjectInfo/EnvironmentId') ORDER BY ss.SettingId//
+
+CREATE OR REPLACE PROCEDURE pDMRg_WindowsDeploymentSystemSettings(aXml LONGTEXT)
+SELECT SettingId, DistributionId, SettingName, SettingValue FROM SysSettings ORDER BY SettingId//
+
+-- The project's releases with no successful run logged in the environment.
+CREATE OR REPLACE PROCEDURE pDMRg_WindowsProjectReleasesToDeploy(aXml LONGTEXT)
+BEGIN
+  DECLARE vEnvironmentId INT DEFAULT fXmlValue(aXml, '/WindowsProjectInfo/EnvironmentId');
+  SELECT r.ReleaseId, r.ProjectId, r.VersionNumber FROM ProjectRelease r
+  WHERE r.ProjectId = fXmlValue(aXml, '/WindowsProjectInfo/ProjectId')
+    AND NOT EXISTS (SELECT 1 FROM ReleaseLog l
+                    WHERE l.ReleaseId = r.ReleaseId AND l.EnvironmentId = vEnvironmentId AND l.Status = 'Success')
+  ORDER BY r.ReleaseId;
+END//
+
+CREATE OR REPLACE PROCEDURE pDMRg_WindowsSupportRulesSystemSettings(aXml LONGTEXT)
+SELECT r.SupportRuleSettingId, r.SettingName, s.SettingValue
+FROM SupportRuleSetting r LEFT JOIN SysSettings s ON s.SettingName = r.SettingName
+WHERE r.ProjectId = fXmlValue(aXml, '/WindowsProjectInfo/ProjectId') ORDER BY r.SupportRuleSettingId//
+
+CREATE OR REPLACE PROCEDURE pDMRg_WindowsPrechecks(aXml LONGTEXT)
+SELECT PrecheckId, ProjectId, Category, PrecheckName FROM Precheck
+WHERE ProjectId = fXmlValue(aXml, '/WindowsProjectInfo/ProjectId') ORDER BY PrecheckId//
+
+CREATE OR REPLACE PROCEDURE pDMRg_WindowsDeploymentSettingRefreshLibraryDetails(aXml LONGTEXT)
+SELECT ss.SettingId, ss.ServerId, s.ServerName, ss.SettingTypeName AS SETTINGTYPENAME, ss.SettingName, ss.SettingValue
+FROM ServerSetting ss JOIN Server s ON s.ServerId = ss.ServerId
+WHERE s.EnvironmentId = fXmlValue(aXml, '/WindowsProjectInfo/EnvironmentId') AND ss.RefreshLibrary <> 0 ORDER BY ss.SettingId//
+
+-- The environments the project's releases were deployed to, and their servers.
+CREATE OR REPLACE PROCEDURE pDMRg_WindowsRefreshLibEnvServerDetails(aXml LONGTEXT)
+SELECT e.EnvironmentId, e.EnvironmentName, s.ServerId, s.ServerName
+FROM Environment e JOIN Server s ON s.EnvironmentId = e.EnvironmentId
+WHERE e.EnvironmentId IN (SELECT EnvironmentId FROM ReleaseLog WHERE ProjectId = fXmlValue(aXml, '/WindowsProjectInfo/ProjectId'))
+ORDER BY e.EnvironmentId, s.ServerId//
+
+CREATE OR REPLACE PROCEDURE pDMRs_WindowsInsertReleaseLog(INOUT aXml LONGTEXT)
+BEGIN
+  INSERT INTO ReleaseLog (ProjectId, EnvironmentId, ReleaseId, Status, FailureLog)
+  VALUES (fXmlValue(aXml, '/WindowsProjectInfo/ProjectId'), fXmlValue(aXml, '/WindowsProjectInfo/EnvironmentId'),
+          fXmlValue(aXml, '/WindowsProjectInfo/ReleaseId'), fXmlValue(aXml, '/WindowsProjectInfo/Status'),
+          fXmlValue(aXml, '/WindowsProjectInfo/FailureLog'));
+  SET aXml = LAST_INSERT_ID();
+END//
+
+-- aXml is a ServerSettingInfo of type "Endpoint Updates in Config" carrying the new address.
+CREATE OR REPLACE PROCEDURE pDMRs_EndPointAddressDetail(INOUT aXml LONGTEXT)
+BEGIN
+  UPDATE ServerSetting SET SettingValue = fXmlValue(aXml, '/ServerSettingInfo/SettingValue')
+  WHERE SettingId = fXmlValue(aXml, '/ServerSettingInfo/SettingId') AND SettingTypeName = 'Endpoint Updates in Config';
+  SET aXml = IF(ROW_COUNT() > 0, 'TRUE', 'FALSE');
+END//
+
+CREATE OR REPLACE PROCEDURE pDMRs_EMail_Save_Message(EMailString LONGTEXT, EMailBody LONGTEXT)
+BEGIN
+  INSERT INTO EmailMessage (MessageText, MessageBody) VALUES (EMailString, EMailBody);
+  SELECT LAST_INSERT_ID() AS EmailId;
+END//
+
+CREATE OR REPLACE PROCEDURE pDMRg_IMPL_ObjectChanges(aImplName VARCHAR(200))
+SELECT ChangeId, ImplName, ObjectName, ChangeType FROM ObjectChange WHERE ImplName = aImplName ORDER BY ChangeId//
+
+CREATE OR REPLACE PROCEDURE pDMRg_BaselineScriptLogDetails(aBaselineScriptVersion VARCHAR(50))
+SELECT LogId, BaselineScriptVersion, ScriptName, Status FROM BaselineScriptLog
+WHERE BaselineScriptVersion = aBaselineScriptVersion ORDER BY LogId//
+
+-- System settings, user-defined entities and custom entities
+-- The system settings of the DISTRIBUTIONID that aXmlString names, all of them when it is empty.
+CREATE OR REPLACE PROCEDURE USP_AC_GET_SysSettings(aXmlString LONGTEXT)
+BEGIN
+  DECLARE vDistributionId INT DEFAULT fXmlValue(aXmlString, '/ROOT/SYSTEMLIST/SYSTEM/DISTRIBUTIONID');
+  SELECT SettingId, DistributionId, SettingName, SettingValue FROM SysSettings
+  WHERE vDistributionId IS NULL OR DistributionId = vDistributionId ORDER BY SettingId;
+END//
+
+CREATE OR REPLACE PROCEDURE USP_AC_GET_UDFENTITYDATA()
+SELECT EntityId, EntityName, Description FROM UdfEntity ORDER BY EntityId//
+
+-- aXmlString: <ENTITYCLASS><ENTITYNAME>...</ENTITYNAME>...</ENTITYCLASS>, stored whole under its name.
+CREATE OR REPLACE PROCEDURE USP_AC_SAVE_ENTITYCLASS(aXmlString LONGTEXT)
+REPLACE INTO EntityClass (EntityName, EntityXml) VALUES (fXmlValue(aXmlString, '/ENTITYCLASS/ENTITYNAME'), aXmlString)//
+
 CREATE OR REPLACE PROCEDURE USP_AC_SAVE_CUSTOMENTITY(pAssemblyId VARCHAR(50), pCompiledCode LONGBLOB, aCSCode LONGTEXT)
 REPLACE INTO CustomEntity (AssemblyId, CompiledCode, CSCode) VALUES (pAssemblyId, pCompiledCode, aCSCode)//
 

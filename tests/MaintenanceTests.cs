@@ -102,7 +102,7 @@ public class MaintenanceTests
     {
         int release = int.Parse(data.SaveReleaseDetails(new ReleaseInfo { ProjectId = 1, VersionNumber = unique }));
         foreach (var (status, log) in new[] { ("Failure", "disk full"), ("Success", (string)null) })
-            MariaDb.Scalar("INSERT INTO ReleaseLog (ReleaseId, EnvironmentId, Status, FailureLog) VALUES (@r, 1, @s, @l)",
+            MariaDb.Scalar("INSERT INTO ReleaseLog (ReleaseId, Status, FailureLog) VALUES (@r, @s, @l)",
                 ("@r", release), ("@s", status), ("@l", log));
 
         DataTable rows = data.GetReleaseAppliedStatus(new ReleaseInfo { ReleaseId = release });
