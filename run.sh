@@ -13,13 +13,13 @@ stop() {
 }
 
 up() {
-  if ! command -v mariadbd >/dev/null; then
+  if ! dpkg -s mariadb-server >/dev/null 2>&1; then
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mariadb-server >/dev/null
   fi
   if ! mariadb-admin ping --silent 2>/dev/null; then
     mkdir -p /run/mysqld && chown mysql:mysql /run/mysqld
-    mariadbd --user=mysql >/tmp/dm-mariadb.log 2>&1 &
+    /usr/sbin/mariadbd --user=mysql >/tmp/dm-mariadb.log 2>&1 &
     pids+=($!)
     for _ in $(seq 60); do mariadb-admin ping --silent 2>/dev/null && break; sleep 1; done
   fi

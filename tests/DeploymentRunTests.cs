@@ -64,9 +64,10 @@ public class DeploymentRunTests
         pool.SettingValue = "v4";
         Assert.Equal("FALSE", data.UpdateEndpointAddressDetails(BaseData.SqlSerializeEntity(pool)));
 
-        int mail = data.LogMailMessageInfoDetails("<mail to='a@example.org'/>", unique);
+        string body = unique + new string('m', 5000);
+        int mail = data.LogMailMessageInfoDetails("<mail to='a@example.org'/>", body);
         Assert.True(mail > 0);
-        Assert.Equal(unique, MariaDb.Scalar("SELECT MessageBody FROM EmailMessage WHERE EmailId = @id", ("@id", mail)));
+        Assert.Equal(body, MariaDb.Scalar("SELECT MessageBody FROM EmailMessage WHERE EmailId = @id", ("@id", mail)));
     }
 
     static object[] Values(DataTable table, string column) =>

@@ -12,7 +12,7 @@ using MySqlConnector;
 
 int port = args.Length > 0 ? int.Parse(args[0]) : 14330;
 string mariaDb = args.Length > 1 ? args[1]
-    : Environment.GetEnvironmentVariable("DM_MARIADB") ?? "Server=127.0.0.1;Database=dm;User ID=dm;Password=dm";
+    : Environment.GetEnvironmentVariable("DM_MARIADB") ?? "Server=127.0.0.1;Database=dm;User ID=dm;Password=dm;AllowUserVariables=true";
 var listener = new TcpListener(IPAddress.Loopback, port);
 listener.Start();
 Console.WriteLine("SqlServer stand-in listening on 127.0.0.1," + port);
