@@ -49,17 +49,17 @@ public class DeploymentRunTests
     [Fact]
     public void DeploymentRunWritesTheLogTheEndpointAndTheMail()
     {
-        int release = int.Parse(data.SaveReleaseDetails(new ReleaseInfo { ProjectId = 1, VersionNumber = unique }));
+        int release = int.Parse(data.SaveReleaseDetails(new ReleaseInfo { VersionNumber = unique }));
         string logId = data.InsertReleaseAppliedStatusintoLogtable(new WindowsProjectInfo { ReleaseId = release, Status = "Failure", FailureLog = "a < b & c" });
         DataRow logged = data.GetReleaseAppliedStatus(new ReleaseInfo { ReleaseId = release }).Rows[0];
         Assert.Equal((logId, "Failure", "a < b & c"), (logged["LogId"], logged["Status"], logged["FailureLog"]));
 
-        var endpoint = new ServerSettingInfo { ServerId = 1, SettingTypeName = "Endpoint Updates in Config", SettingName = "svc", SettingValue = "http://old" };
+        var endpoint = new ServerSettingInfo { SettingTypeName = "Endpoint Updates in Config", SettingName = "svc", SettingValue = "http://old" };
         endpoint.SettingId = int.Parse(data.SaveDeploymentSettingDetails(endpoint));
         endpoint.SettingValue = "http://new";
         Assert.Equal("TRUE", data.UpdateEndpointAddressDetails(BaseData.SqlSerializeEntity(endpoint)));
         Assert.Equal("http://new", data.GetDeploymentSettings(new ServerSettingInfo { SettingId = endpoint.SettingId }).SettingValue);
-        var pool = new ServerSettingInfo { ServerId = 1, SettingTypeName = "App pool", SettingValue = "v2" };
+        var pool = new ServerSettingInfo { SettingTypeName = "App pool", SettingValue = "v2" };
         pool.SettingId = int.Parse(data.SaveDeploymentSettingDetails(pool));
         pool.SettingValue = "v4";
         Assert.Equal("FALSE", data.UpdateEndpointAddressDetails(BaseData.SqlSerializeEntity(pool)));

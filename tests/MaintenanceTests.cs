@@ -100,7 +100,7 @@ public class MaintenanceTests
     [Fact]
     public void ReleaseAppliedStatusListsTheReleasesLogRows()
     {
-        int release = int.Parse(data.SaveReleaseDetails(new ReleaseInfo { ProjectId = 1, VersionNumber = unique }));
+        int release = int.Parse(data.SaveReleaseDetails(new ReleaseInfo { VersionNumber = unique }));
         foreach (var (status, log) in new[] { ("Failure", "disk full"), ("Success", (string)null) })
             MariaDb.Scalar("INSERT INTO ReleaseLog (ReleaseId, Status, FailureLog) VALUES (@r, @s, @l)",
                 ("@r", release), ("@s", status), ("@l", log));
