@@ -144,7 +144,9 @@ public class MaintenanceTests
     int Save(int server, int environment, string type, string name, string value) =>
         int.Parse(data.SaveDeploymentSettingDetails(new ServerSettingInfo { ServerId = server, EnvironmentId = environment, SettingTypeName = type, SettingName = name, SettingValue = value }));
 
-    /// <summary>The column's values that hold this test's unique text, in order.</summary>
-    string[] Column(DataTable table, string column) =>
-        table.Rows.Cast<DataRow>().Select(r => r[column].ToString()).Where(v => v.Contains(unique)).OrderBy(v => v, StringComparer.Ordinal).ToArray();
+    string[] Column(DataTable table, string column) => Column(table, column, unique);
+
+    /// <summary>The column's values that hold a test's unique text, in the order the procedure gave.</summary>
+    internal static string[] Column(DataTable table, string column, string unique) =>
+        table.Rows.Cast<DataRow>().Select(r => r[column].ToString()).Where(v => v.Contains(unique)).ToArray();
 }

@@ -1,6 +1,4 @@
 using System;
-using System.Data;
-using System.Linq;
 using PELTANIX.VUE.DeploymentManager.Data;
 using PELTANIX.VUE.DeploymentManager.Entities;
 using Xunit;
@@ -15,8 +13,8 @@ public class ProjectTests
         int first = int.Parse(data.SaveProjectDetails(new ProjectInfo { ProjectName = name + " A & <1>", Description = "first" }));
         int second = int.Parse(data.SaveProjectDetails(new ProjectInfo { ProjectName = name + " B" }));
 
-        Assert.Equal(new[] { name + " A & <1>", name + " B" }, Names(data.GetProjectList(), name));
-        Assert.Equal(new[] { name + " A & <1>", name + " B" }, Names(data.GetProjectNames(), name));
+        Assert.Equal(new[] { name + " A & <1>", name + " B" }, MaintenanceTests.Column(data.GetProjectList(), "ProjectName", name));
+        Assert.Equal(new[] { name + " A & <1>", name + " B" }, MaintenanceTests.Column(data.GetProjectNames(), "ProjectName", name));
 
         ProjectInfo details = data.GetProjectDetails(new ProjectInfo { ProjectId = first });
         Assert.Equal(first, details.ProjectId);
@@ -27,9 +25,6 @@ public class ProjectTests
 
         Assert.Equal("Project deleted.", data.DeleteProjectDetails(new ProjectInfo { ProjectId = first }));
         Assert.Equal("Project not found.", data.DeleteProjectDetails(new ProjectInfo { ProjectId = first }));
-        Assert.Equal(new[] { name + " C" }, Names(data.GetProjectList(), name));
+        Assert.Equal(new[] { name + " C" }, MaintenanceTests.Column(data.GetProjectList(), "ProjectName", name));
     }
-
-    static string[] Names(DataTable table, string prefix) =>
-        table.Rows.Cast<DataRow>().Select(r => (string)r["ProjectName"]).Where(n => n.StartsWith(prefix)).ToArray();
 }
