@@ -1313,9 +1313,9 @@ namespace PELTANIX.VUE.DeploymentManager.Data
             try
             {
                 // This opens its own SqlConnection on the "VUE" connection string instead of using
-                // the configured Database. The connection is closed only when ExecuteNonQuery
-                // succeeds.
-                SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["VUE"].ToString());
+                // the configured Database. The connection is disposed when the try block is left,
+                // whether ExecuteNonQuery succeeds or throws.
+                using SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["VUE"].ToString());
                 SqlCommand sqlCommand = new SqlCommand();
                 conn.Open();
                 sqlCommand.Connection = conn;
