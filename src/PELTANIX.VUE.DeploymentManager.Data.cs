@@ -84,7 +84,6 @@ namespace PELTANIX.VUE.DeploymentManager.Data
             try
             {
                 DataSet dsDetails = new DataSet("PROJECTDETAILS");
-                DataTable dtDetails = new DataTable();
                 Database.LoadDataSet(queryCommand, dsDetails, "PROJECTDETAILS");
                 // The named mapper builds the ProjectInfo from the loaded DataSet. The mapper name
                 // must be registered with MappingFactory.
@@ -215,7 +214,6 @@ namespace PELTANIX.VUE.DeploymentManager.Data
             try
             {
                 DataSet dsDetails = new DataSet("ENVIRONMENTDETAILS");
-                DataTable dtDetails = new DataTable();
                 Database.LoadDataSet(queryCommand, dsDetails, "ENVIRONMENTDETAILS");
                 return MappingFactory.CreateMapper("EnvironmentDetailsMapper").ToDomainObject<EnvironmentInfo>(dsDetails);
             }
@@ -363,7 +361,6 @@ namespace PELTANIX.VUE.DeploymentManager.Data
             try
             {
                 DataSet dsDetails = new DataSet("SERVERDETAILS");
-                DataTable dtDetails = new DataTable();
                 Database.LoadDataSet(queryCommand, dsDetails, "SERVERDETAILS");
                 return MappingFactory.CreateMapper("ServerDetailsMapper").ToDomainObject<ServerInfo>(dsDetails);
             }
@@ -444,7 +441,6 @@ namespace PELTANIX.VUE.DeploymentManager.Data
             try
             {
                 DataSet dsDetails = new DataSet("RELEASEDETAILS");
-                DataTable dtDetails = new DataTable();
                 Database.LoadDataSet(queryCommand, dsDetails, "RELEASEDETAILS");
                 return MappingFactory.CreateMapper("ReleaseDetailsMapper").ToDomainObject<ReleaseInfo>(dsDetails);
             }
@@ -470,7 +466,6 @@ namespace PELTANIX.VUE.DeploymentManager.Data
             try
             {
                 DataSet dsDetails = new DataSet("RELEASEDETAILS");
-                DataTable dtDetails = new DataTable();
                 Database.LoadDataSet(queryCommand, dsDetails, "RELEASEDETAILS");
                 // An empty result gives the fixed placeholder text instead of an empty string, so
                 // callers can show it directly.
@@ -608,7 +603,6 @@ namespace PELTANIX.VUE.DeploymentManager.Data
             try
             {
                 DataSet dsDetails = new DataSet("SERVERDEPLOYMNETSETTINGS");
-                DataTable dtDetails = new DataTable();
                 Database.LoadDataSet(queryCommand, dsDetails, "SERVERDEPLOYMNETSETTINGS");
                 // Row 0 of the first table picks the mapper through an exact, case-sensitive match
                 // on SETTINGTYPENAME. An empty result throws here rather than falling through. A
@@ -767,7 +761,6 @@ namespace PELTANIX.VUE.DeploymentManager.Data
             try
             {
                 DataSet dsDetails = new DataSet("EMAILSETTINGDETAILS");
-                DataTable dtDetails = new DataTable();
                 Database.LoadDataSet(queryCommand, dsDetails, "EMAILSETTINGDETAILS");
                 return MappingFactory.CreateMapper("EmailSettingDetailsMapper").ToDomainObject<EmailDetailsInfo>(dsDetails);
             }
