@@ -1107,8 +1107,7 @@ namespace PELTANIX.VUE.DeploymentManager.Data
                 // DATABASE_CONNECTION_TIMEOUT.
                 Database.AddInParameter(queryCommand, "@EMailString", DbType.String, emailMessageAsString);
                 Database.AddInParameter(queryCommand, "@EMailBody", DbType.String, bodyData);
-                Object objectEMailID = null;
-                objectEMailID = Database.ExecuteScalar(queryCommand);
+                object objectEMailID = Database.ExecuteScalar(queryCommand);
                 int outVal = 0;
                 // A null scalar or one that is not an integer leaves outVal at 0. So 0 means "no
                 // id returned", not a valid mail id.
@@ -1146,7 +1145,7 @@ namespace PELTANIX.VUE.DeploymentManager.Data
                 if (string.IsNullOrEmpty(windowsProjectInfo.ConnectionStringForSYStableSettings))
                     strConnectionString = ConfigurationManager.ConnectionStrings["VUE"].ToString();
                 else
-                    strConnectionString = windowsProjectInfo.ConnectionStringForSYStableSettings.ToString();
+                    strConnectionString = windowsProjectInfo.ConnectionStringForSYStableSettings;
 
                 using (SqlConnection conn = new SqlConnection(strConnectionString))
                 {
@@ -1207,8 +1206,8 @@ namespace PELTANIX.VUE.DeploymentManager.Data
         public XElement GetSystemDataSource()
         {
             string strAppDataUri = "";
-            if (System.Configuration.ConfigurationManager.AppSettings["AppDataUri"] != null)
-            { strAppDataUri = System.Configuration.ConfigurationManager.AppSettings["AppDataUri"].ToString().Trim(); }
+            if (ConfigurationManager.AppSettings["AppDataUri"] != null)
+            { strAppDataUri = ConfigurationManager.AppSettings["AppDataUri"].Trim(); }
 
             // An empty or missing AppDataUri gives the empty namespace, so the element names are
             // written with no xmlns at all. GetSystemData must read the same setting so that
@@ -1234,8 +1233,8 @@ namespace PELTANIX.VUE.DeploymentManager.Data
                 // This must use the same AppDataUri value as GetSystemDataSource, or the namespace
                 // text passed to the procedure will not be stripped.
                 string strAppDataUri = "";
-                if (System.Configuration.ConfigurationManager.AppSettings["AppDataUri"] != null)
-                { strAppDataUri = System.Configuration.ConfigurationManager.AppSettings["AppDataUri"].ToString().Trim(); }
+                if (ConfigurationManager.AppSettings["AppDataUri"] != null)
+                { strAppDataUri = ConfigurationManager.AppSettings["AppDataUri"].Trim(); }
 
                 string xmlString = ClearAppDataUri(xeCategoryData.ToString().Trim(), strAppDataUri);
                 string sPName = "USP_AC_GET_SysSettings";
@@ -1245,7 +1244,7 @@ namespace PELTANIX.VUE.DeploymentManager.Data
                 // An empty or whitespace instance key falls back to the defaultDatabase named in
                 // the "dataConfiguration" section. The query then runs on a database created here
                 // rather than on the inherited Database property.
-                if (string.IsNullOrEmpty(instanceKey) || string.IsNullOrWhiteSpace(instanceKey))
+                if (string.IsNullOrWhiteSpace(instanceKey))
                 {
                     DatabaseSettings dbSettings = (DatabaseSettings)ConfigurationManager.GetSection("dataConfiguration");
                     instanceKey = dbSettings.DefaultDatabase;
@@ -1257,8 +1256,8 @@ namespace PELTANIX.VUE.DeploymentManager.Data
                 DbCommand queryCommand = objDB.GetStoredProcCommand(sPName);
                 objDB.AddInParameter(queryCommand, "@aXmlString", DbType.String, xmlString);
 
-                System.Data.Common.DbDataAdapter objAdapter = objDB.GetDataAdapter();
-                objAdapter.MissingSchemaAction = System.Data.MissingSchemaAction.AddWithKey;
+                DbDataAdapter objAdapter = objDB.GetDataAdapter();
+                objAdapter.MissingSchemaAction = MissingSchemaAction.AddWithKey;
                 DataSet dsList = new DataSet("SYSTEMLIST");
                 // The single result table is named "SYSTEM" inside a DataSet named "SYSTEMLIST",
                 // matching the element names built by GetSystemDataSource.
