@@ -725,11 +725,11 @@ namespace PELTANIX.VUE.DeploymentManager.Data
         {
             try
             {
-                string realseDetailsAsString = BaseData.SqlSerializeEntity(releaseInfo);
+                string releaseDetailsAsString = BaseData.SqlSerializeEntity(releaseInfo);
                 string strCommandText = "pDMRg_ReleaseAppliedStaus";
                 DbCommand queryCommand = Database.GetStoredProcCommand(strCommandText);
                 queryCommand.CommandTimeout = DATABASE_CONNECTION_TIMEOUT;
-                Database.AddInParameter(queryCommand, "@aXml", DbType.String, realseDetailsAsString);
+                Database.AddInParameter(queryCommand, "@aXml", DbType.String, releaseDetailsAsString);
                 DataSet dsList = new DataSet("RELEASEAPPLIEDSTATUS");
                 Database.LoadDataSet(queryCommand, dsList, "RELEASEAPPLIEDSTATUS");
                 return dsList.Tables["RELEASEAPPLIEDSTATUS"];
@@ -975,18 +975,18 @@ namespace PELTANIX.VUE.DeploymentManager.Data
         /// <returns>The Log Id</returns>
         public string InsertReleaseAppliedStatusintoLogtable(WindowsProjectInfo windowsProjectInfo)
         {
-            string strserverDetailsAsString = BaseData.SqlSerializeEntity(windowsProjectInfo);
+            string windowsProjectAsString = BaseData.SqlSerializeEntity(windowsProjectInfo);
             string strCommandText = "pDMRs_WindowsInsertReleaseLog";
             DbCommand queryCommand = Database.GetStoredProcCommand(strCommandText);
             queryCommand.CommandTimeout = DATABASE_CONNECTION_TIMEOUT;
             // The log procedure writes its log id back into @aXml, which is why the parameter is
             // InputOutput and is read after execution.
-            Database.AddParameter(queryCommand, "@aXml", DbType.String, ParameterDirection.InputOutput, strserverDetailsAsString, DataRowVersion.Current, strserverDetailsAsString);
+            Database.AddParameter(queryCommand, "@aXml", DbType.String, ParameterDirection.InputOutput, windowsProjectAsString, DataRowVersion.Current, windowsProjectAsString);
             try
             {
                 Database.ExecuteNonQuery(queryCommand);
-                Object objDelResult = Database.GetParameterValue(queryCommand, "@aXml");
-                return objDelResult.ToString();
+                Object objResult = Database.GetParameterValue(queryCommand, "@aXml");
+                return objResult.ToString();
             }
             catch (System.Exception ex)
             {
